@@ -73,7 +73,7 @@ namespace com.tellenix_systemes.enovwebpublishservlet
             for (int i = 0; i < files.getLength(); i++)
             {
                 org.w3c.dom.Element file = (org.w3c.dom.Element) files.item(i);
-                if (String.Compare(iName, file.getAttribute("Name")) == 0)
+                if ((String.Compare(iName, file.getAttribute("Name")) == 0) && (file.getFirstChild() != null))
                 {
                     return com.tellenix_systemes.catjsystem.catjsysso.CATBase64Utils.decode(file.getFirstChild().getNodeValue());
                 }

@@ -70,8 +70,8 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                     {
                         org.w3c.dom.NodeList archivenameNodeList = doc.getElementsByTagName("ArchiveName");
                         org.w3c.dom.Element sessionNode = (org.w3c.dom.Element) archivenameNodeList.item(0);
-                        org.w3c.dom.Node archiveNameNode = sessionNode.getFirstChild();
-                        String archiveName = archiveNameNode.getNodeValue();
+                        org.w3c.dom.Node archiveNameNode = (sessionNode != null) ? sessionNode.getFirstChild() : null;
+                        String archiveName = (archiveNameNode != null) ? archiveNameNode.getNodeValue() : null;
                         int requestType = 0;
 
                         if (archiveName != null)
@@ -138,7 +138,7 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                         {
                             node = metadatasNodeList.item(i);
                             metadata = node.getFirstChild();
-                            value = metadata.getNodeValue();
+                            value = (metadata != null) ? metadata.getNodeValue() : null;
                             sessionNode = (org.w3c.dom.Element) node;
                             name = sessionNode.getAttribute("Name");
                             if (value != null)
@@ -177,9 +177,9 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                                 {
                                     Console.WriteLine("adding object to WEC : " + name);
                                     int now_pos = 0;
-                                    if ((buf[0] == '<') && (buf[1] == '?'))
+                                    if ((buf.Length > 1) && (buf[0] == '<') && (buf[1] == '?'))
                                     {
-                                        while (buf[now_pos] != '>')
+                                        while ((now_pos < buf.Length - 1) && (buf[now_pos] != '>'))
                                         {
                                             now_pos++;
                                         }
@@ -226,7 +226,8 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                                           myWec = new com.tellenix_systemes.PPRNBregistry.wec.WEC("wva");
                                         else
                                           myWec = new com.tellenix_systemes.PPRNBregistry.wec.WEC("wva2d");
-                                        myWec.setName(com.ms.vjsharp.lang.StringImpl.createString(title, utf8));
+                                        if (title != null)
+                                            myWec.setName(com.ms.vjsharp.lang.StringImpl.createString(title, utf8));
                                         myWec.setDescription("Annotation");
                                         break;
                                     case PUBLISH: 
@@ -247,15 +248,15 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                                 if (title != null)
                                 {
                                     StringBuilder specs = new StringBuilder ("<RESULT name=\"");
-                                    specs.Append(com.ms.vjsharp.lang.StringImpl.createString(title, utf8));
+                                    specs.Append(System.Security.SecurityElement.Escape(com.ms.vjsharp.lang.StringImpl.createString(title, utf8)));
                                     specs.Append("\" creator=\"");
                                     if (creator != null)
-                                        specs.Append(com.ms.vjsharp.lang.StringImpl.createString(creator, utf8));
+                                        specs.Append(System.Security.SecurityElement.Escape(com.ms.vjsharp.lang.StringImpl.createString(creator, utf8)));
                                     else
                                         specs.Append(com.tellenix_systemes.catjsystem.CATSession.getCurrentSession().getUserID());	
                                     specs.Append("\" date=\"");
                                     if (date != null)
-                                        specs.Append(com.ms.vjsharp.lang.StringImpl.createString(date, utf8));
+                                        specs.Append(System.Security.SecurityElement.Escape(com.ms.vjsharp.lang.StringImpl.createString(date, utf8)));
                                         
                                     else
                                     {
@@ -380,7 +381,8 @@ namespace com.tellenix_systemes.enovwebpublishservlet
             String piInsert = "<Publish";
             String publishiString = newOrigin.Substring(0, (0) + (newOrigin.IndexOf(piInsert)));
             String publishiEnd = newOrigin.Substring(newOrigin.IndexOf(piInsert), (newOrigin.Length) - (newOrigin.IndexOf(piInsert)));
-            newOrigin = publishiString + "<?xml-stylesheet " + processing + "?>" + publishiEnd;
+            if (processing != null)
+                newOrigin = publishiString + "<?xml-stylesheet " + processing + "?>" + publishiEnd;
             return com.ms.vjsharp.lang.StringImpl.getBytes(newOrigin);
         }
 

@@ -62,11 +62,11 @@ namespace com.tellenix_systemes.enovwebpublishservlet.tests
         public void savesAnAnnotationWithItsHeader()
         {
             String doc = Guid.NewGuid().ToString();
-            post("doc.wva", file("UIDList", doc), file("ViewerType", "2D"), file("AnnotHeaderName", "Note"), file("AnnotHeaderCreator", "ann"), file("AnnotHeaderDate", "today"), file("Markup.xml", "<?xml version=\"1.0\"?><Markup/>"));
+            post("doc.wva", file("UIDList", doc), file("ViewerType", "2D"), file("AnnotHeaderName", "Note \"A\" & <B>"), file("AnnotHeaderCreator", "ann"), file("AnnotHeaderDate", "today"), file("Markup.xml", "<?xml version=\"1.0\"?><Markup/>"));
             com.tellenix_systemes.PPRNBregistry.wec.WEC wec = Assert.Single(saved(doc)).Value;
             Assert.Equal("wva2d", wec.getType());
-            Assert.Equal("Note", wec.getName());
-            Assert.Equal("<RESULT name=\"Note\" creator=\"ann\" date=\"today\">", text(wec.getSpecifications()));
+            Assert.Equal("Note \"A\" & <B>", wec.getName());
+            Assert.Equal("<RESULT name=\"Note &quot;A&quot; &amp; &lt;B&gt;\" creator=\"ann\" date=\"today\">", text(wec.getSpecifications()));
             Assert.Equal("<?xml version=\"1.0\" encoding=\"UTF-8\"?><BOOKMARKEDDATA><Markup/></BOOKMARKEDDATA>", text(wec.getResults()));
 
             String doc3d = Guid.NewGuid().ToString();
