@@ -21,7 +21,6 @@ namespace com.tellenix_systemes.enovwebpublishservlet
 
         public override void request(String iPathInfo, com.tellenix_systemes.catjsystem.CATSession iSession, com.tellenix_systemes.catjsystem.CATServletRequest iRequest)
         {
-            ENOVWebPublish t = this;
             Console.WriteLine("ENOVWebPublishServlet REQUEST");
             
             if (iRequest == null)
@@ -90,7 +89,7 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                             }
                             else if (archiveName.EndsWith("wvq"))
                             {
-                                sbyte[] queryResults = t.handleQuery(doc);
+                                sbyte[] queryResults = handleQuery(doc);
                                 iRequest.setContentLength(queryResults.Length);
                                 java.io.OutputStream out_Renamed = iRequest.getOutput();
                                 out_Renamed.write(queryResults, 0, queryResults.Length);
@@ -100,7 +99,7 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                             }
 							else if (archiveName.EndsWith("wve"))
 							{
-								sbyte[] queryResults = t.handleExtraction(doc);
+								sbyte[] queryResults = handleExtraction(doc);
 								iRequest.setContentLength(queryResults.Length);
 								java.io.OutputStream out_Renamed = iRequest.getOutput();
 								out_Renamed.write(queryResults, 0, queryResults.Length);
@@ -243,7 +242,7 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                                 if (wec != null)
                                     myWec.setResults(iSession, wec);
                                 if (uidlist != null)
-                                    myWec.setMetadata(t.retreiveMetadata(uidlist));
+                                    myWec.setMetadata(retreiveMetadata(uidlist));
                                 
                                 if (title != null)
                                 {

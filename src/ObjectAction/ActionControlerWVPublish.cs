@@ -10,27 +10,26 @@ namespace com.tellenix_systemes.enovwebpublishservlet.ObjectAction
     {
         public virtual com.tellenix_systemes.PPRNBregistry.action.interfaces.ActionCtrlIF getActionControler(com.tellenix_systemes.catjwsinfra.SessionToken sessionToken, String ActionID, com.tellenix_systemes.PPRNBbase.uid.PortalUID[] uids)
         {
-            ActionControlerWVPublish t = this;
             if ("OpenPublishInIE".Equals(ActionID))
             {
                 if (uids != null && uids.Length == 1)
                 {
                     com.tellenix_systemes.catjsystem.CATSession session = com.tellenix_systemes.catjsystem.CATSession.getCurrentSession();
 
-                    com.tellenix_systemes.PPRNBbase.convertor.ConvertorIF convertor = t.getConvertor(uids[0].getAdapter(), 3);
+                    com.tellenix_systemes.PPRNBbase.convertor.ConvertorIF convertor = getConvertor(uids[0].getAdapter(), 3);
                     if (convertor != null)
                     {
                         String[] urls = convertor.convertTo(session, uids);
 
                         Console.WriteLine("c_convertor urls[0]=" + urls[0]);
-                        com.tellenix_systemes.PPRNBregistry.action.defaultkit.ActionCtrl action = t.getAction(session, urls[0]);
+                        com.tellenix_systemes.PPRNBregistry.action.defaultkit.ActionCtrl action = getAction(session, urls[0]);
 
 
                         return action;
                     }
                     else
                     {
-                        com.tellenix_systemes.PPRNBregistry.action.defaultkit.ActionCtrl action = t.getAction(session, uids[0].ToString());
+                        com.tellenix_systemes.PPRNBregistry.action.defaultkit.ActionCtrl action = getAction(session, uids[0].ToString());
 
                         return action;
                     }
