@@ -33,14 +33,14 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                 if (iRequest.getContentLength() > 0)
                 {
                     long time1= System.Environment.TickCount;
-                    java.io.InputStream in_Renamed = iRequest.getInput();
+                    java.io.InputStream input = iRequest.getInput();
                     int contentLength = iRequest.getContentLength();
                     java.io.ByteArrayOutputStream received = new java.io.ByteArrayOutputStream();
                     sbyte[] chunk = new sbyte[2048];
                     int bytesread = 0, bytesreadtemp = 0;
                     while (bytesread < contentLength)
                     {
-                        bytesreadtemp = in_Renamed.read(chunk, 0, Math.Min(chunk.Length, contentLength - bytesread));
+                        bytesreadtemp = input.read(chunk, 0, Math.Min(chunk.Length, contentLength - bytesread));
                         if (bytesreadtemp < 0)
                         {
                             break;
@@ -91,20 +91,20 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                             {
                                 sbyte[] queryResults = handleQuery(doc);
                                 iRequest.setContentLength(queryResults.Length);
-                                java.io.OutputStream out_Renamed = iRequest.getOutput();
-                                out_Renamed.write(queryResults, 0, queryResults.Length);
-                                out_Renamed.flush();
-                                out_Renamed.close();
+                                java.io.OutputStream output = iRequest.getOutput();
+                                output.write(queryResults, 0, queryResults.Length);
+                                output.flush();
+                                output.close();
                                 return;
                             }
 							else if (archiveName.EndsWith("wve"))
 							{
 								sbyte[] queryResults = handleExtraction(doc);
 								iRequest.setContentLength(queryResults.Length);
-								java.io.OutputStream out_Renamed = iRequest.getOutput();
-								out_Renamed.write(queryResults, 0, queryResults.Length);
-								out_Renamed.flush();
-								out_Renamed.close();
+								java.io.OutputStream output = iRequest.getOutput();
+								output.write(queryResults, 0, queryResults.Length);
+								output.flush();
+								output.close();
 								return;
 							}
 							else
@@ -419,8 +419,8 @@ namespace com.tellenix_systemes.enovwebpublishservlet
         public virtual String toString(org.w3c.dom.Document doc)
         {
             java.io.ByteArrayOutputStream bytes = new java.io.ByteArrayOutputStream();
-            com.tellenix_systemes.xmlparser.xmlutils.XMLWriter out_Renamed = new com.tellenix_systemes.xmlparser.xmlutils.XMLWriter(bytes);
-            out_Renamed.print(doc);
+            com.tellenix_systemes.xmlparser.xmlutils.XMLWriter writer = new com.tellenix_systemes.xmlparser.xmlutils.XMLWriter(bytes);
+            writer.print(doc);
             return bytes.ToString();
         }
     }
