@@ -193,10 +193,9 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                             }
 
                         }
-                        int length = 17;
                         sbyte[] end = new sbyte[]{(sbyte) ('<'), (sbyte) ('/'), (sbyte) ('B'), (sbyte) ('O'), (sbyte) ('O'), (sbyte) ('K'), (sbyte) ('M'), (sbyte) ('A'), (sbyte) ('R'), (sbyte) ('K'), (sbyte) ('E'), (sbyte) ('D'), (sbyte) ('D'), (sbyte) ('A'), (sbyte) ('T'), (sbyte) ('A'), (sbyte) ('>')};
                         sbyte[] wecTmp = wec;
-                        length = wec.Length + end.Length;
+                        int length = wec.Length + end.Length;
                         wec = new sbyte[length];
                         Array.Copy(wecTmp, 0, wec, 0, wecTmp.Length);
                         Array.Copy(end, 0, wec, wecTmp.Length, end.Length);
