@@ -317,19 +317,19 @@ namespace com.tellenix_systemes.enovwebpublishservlet
         {
             String origin = com.ms.vjsharp.lang.StringImpl.createString(fileStream);
             String pattern1 = "ENOVIAWebViewer.jar";
-            String within = origin.Substring(0, (0) + (origin.IndexOf(pattern1)));
+            String within = origin.Substring(0, origin.IndexOf(pattern1));
             Console.WriteLine(within);
-            String after = origin.Substring(origin.IndexOf(pattern1) + pattern1.Length, (origin.Length) - (origin.IndexOf(pattern1) + pattern1.Length));
+            String after = origin.Substring(origin.IndexOf(pattern1) + pattern1.Length);
             Console.WriteLine(after);
             origin = within + vaultIdTable.get(pattern1) + after;
             Console.WriteLine(origin);
-            within = origin.Substring(0, (0) + (origin.LastIndexOf(pattern1)));
-            after = origin.Substring(origin.LastIndexOf(pattern1) + pattern1.Length, (origin.Length) - (origin.LastIndexOf(pattern1) + pattern1.Length));
+            within = origin.Substring(0, origin.LastIndexOf(pattern1));
+            after = origin.Substring(origin.LastIndexOf(pattern1) + pattern1.Length);
             origin = within + vaultIdTable.get(pattern1) + after;
             String pattern2 = "./ENOVIAWebProperties.xml";
-            within = origin.Substring(0, (0) + (origin.IndexOf(pattern2)));
+            within = origin.Substring(0, origin.IndexOf(pattern2));
             Console.WriteLine(within);
-            after = origin.Substring(origin.IndexOf(pattern2) + pattern2.Length, (origin.Length) - (origin.IndexOf(pattern2) + pattern2.Length));
+            after = origin.Substring(origin.IndexOf(pattern2) + pattern2.Length);
             Console.WriteLine(after);
             origin = within + vaultIdTable.get("ENOVIAWebProperties.xml") + after;
             Console.WriteLine(origin);
@@ -358,11 +358,11 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                             const String piname2 = "\"";
                             const String seperator = "\\";
 
-                            processing = data.Substring(0, (0) + ((data.LastIndexOf(piname1) + piname1.Length) - (0)));
+                            processing = data.Substring(0, data.LastIndexOf(piname1) + piname1.Length);
 
-                            data = data.Substring(data.LastIndexOf(piname1) + piname1.Length, (data.LastIndexOf(piname2)) - (data.LastIndexOf(piname1) + piname1.Length));
+                            data = data.Substring(data.LastIndexOf(piname1) + piname1.Length, data.LastIndexOf(piname2) - (data.LastIndexOf(piname1) + piname1.Length));
 
-                            String filename = data.Substring(data.LastIndexOf(seperator) + 1, (data.Length) - (data.LastIndexOf(seperator) + 1));
+                            String filename = data.Substring(data.LastIndexOf(seperator) + 1);
 
                             processing = processing + vaultIdTable.get(filename) + '"';
                             pi.setData(processing);
@@ -377,8 +377,8 @@ namespace com.tellenix_systemes.enovwebpublishservlet
             }
             String newOrigin = toString(doc);
             String piInsert = "<Publish";
-            String publishiString = newOrigin.Substring(0, (0) + (newOrigin.IndexOf(piInsert)));
-            String publishiEnd = newOrigin.Substring(newOrigin.IndexOf(piInsert), (newOrigin.Length) - (newOrigin.IndexOf(piInsert)));
+            String publishiString = newOrigin.Substring(0, newOrigin.IndexOf(piInsert));
+            String publishiEnd = newOrigin.Substring(newOrigin.IndexOf(piInsert));
             if (processing != null)
                 newOrigin = publishiString + "<?xml-stylesheet " + processing + "?>" + publishiEnd;
             return com.ms.vjsharp.lang.StringImpl.getBytes(newOrigin);
@@ -406,7 +406,7 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                             org.w3c.dom.Node text = att2.getFirstChild();
                             String fullpath = text.getNodeValue();
                             Console.WriteLine("Path=" + fullpath);
-                            String filename = fullpath.Substring(fullpath.LastIndexOf(seperator) + 1, (fullpath.Length) - (fullpath.LastIndexOf(seperator) + 1));
+                            String filename = fullpath.Substring(fullpath.LastIndexOf(seperator) + 1);
                             Console.WriteLine("Name=" + filename);
                             text.setNodeValue((String) vaultIdTable.get(filename));
                         }
