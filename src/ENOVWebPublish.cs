@@ -68,8 +68,8 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                     if (doc != null)
                     {
                         org.w3c.dom.NodeList archivenameNodeList = doc.getElementsByTagName("ArchiveName");
-                        org.w3c.dom.Element sessionNode = (org.w3c.dom.Element) archivenameNodeList.item(0);
-                        org.w3c.dom.Node archiveNameNode = (sessionNode != null) ? sessionNode.getFirstChild() : null;
+                        org.w3c.dom.Element element = (org.w3c.dom.Element) archivenameNodeList.item(0);
+                        org.w3c.dom.Node archiveNameNode = (element != null) ? element.getFirstChild() : null;
                         String archiveName = (archiveNameNode != null) ? archiveNameNode.getNodeValue() : null;
                         int requestType = 0;
 
@@ -138,8 +138,8 @@ namespace com.tellenix_systemes.enovwebpublishservlet
                             node = metadatasNodeList.item(i);
                             metadata = node.getFirstChild();
                             value = (metadata != null) ? metadata.getNodeValue() : null;
-                            sessionNode = (org.w3c.dom.Element) node;
-                            name = sessionNode.getAttribute("Name");
+                            element = (org.w3c.dom.Element) node;
+                            name = element.getAttribute("Name");
                             if (value != null)
                             {
                                 sbyte[] buf = com.tellenix_systemes.catjsystem.catjsysso.CATBase64Utils.decode(value);
